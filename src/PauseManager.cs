@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class PauseManager : MonoBehaviour
+{
+    private MainManager main_manager;
+
+    public void Init(MainManager main_manager)
+    {
+        this.main_manager = main_manager;
+    }
+
+    public void OnShow()
+    {
+        gameObject.SetActive(true);
+    }
+}
