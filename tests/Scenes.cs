@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using GooglePlayGames;
 using UnityEngine;
 using Xunit;
 
@@ -21,7 +22,11 @@ static class Scenes
         // skips initialization: the one place where tests reach into private state.
         foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
             typeof(IAPManager).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        PlayGamesPlatform.Instance.Achievements.Clear();
+        PlayGamesPlatform.Instance.Steps.Clear();
         Console.SetOut(log = new StringWriter());
         return GameScene.Load(name);
     }
+
+    public static string Log => log.ToString();
 }
