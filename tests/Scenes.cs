@@ -24,6 +24,7 @@ static class Scenes
             typeof(IAPManager).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         PlayGamesPlatform.Instance.Achievements.Clear();
         PlayGamesPlatform.Instance.Steps.Clear();
+        PlayGamesPlatform.Instance.Scores.Clear();
         Console.SetOut(log = new StringWriter());
         return GameScene.Load(name);
     }
