@@ -214,12 +214,15 @@ public class MainManager : MonoBehaviour
 
     public void ShowGooglePopupAd()
     {
-        // If the ad is not loaded yet, nothing shows on this call; a new request is started
-        // instead.
+        // If the ad is not loaded yet, nothing shows on this call; the unloaded ad is destroyed
+        // and a new request is started instead.
         if (interstitialAd.IsLoaded())               
             interstitialAd.Show();               
         else
+        {
+            interstitialAd.Destroy();
             RequestInterstitialAd();
+        }
     }
     
     private void Init()
