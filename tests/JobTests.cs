@@ -11,7 +11,7 @@ public class JobTests
     static PlayGamesPlatform games => PlayGamesPlatform.Instance;
 
     [Fact]
-    public void J1_MainSceneStartsOnSavedProgress()
+    public void MainSceneStartsOnSavedProgress()
     {
         PlayerPrefs.DeleteAll();
         ObscuredPrefs.SetInt("CLEAR_STAGE_NUM", 12);
@@ -37,7 +37,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J2_MapSceneSetsUpOnlyTheGameAndIgnoresFocus()
+    public void MapSceneSetsUpOnlyTheGameAndIgnoresFocus()
     {
         PlayerPrefs.DeleteAll();
         ObscuredPrefs.SetInt("CLEAR_STAGE_NUM", 5);
@@ -54,7 +54,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J3_StartConnectsTheServices()
+    public void StartConnectsTheServices()
     {
         Scenes.Load();
         Assert.Equal(100, games.Achievements[GPGSIds.achievement_installation]);
@@ -62,7 +62,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J4_InterstitialShowsHalfASecondAfterReturnAndReloads()
+    public void InterstitialShowsHalfASecondAfterReturnAndReloads()
     {
         GameScene s = Scenes.Load();
         s.main.ClearStage(State.AD_SHOW_STAGE);
@@ -79,7 +79,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J4_NoInterstitialOnTitleOrShopWithAdsRemovedOrTooFewStages()
+    public void NoInterstitialOnTitleOrShopWithAdsRemovedOrTooFewStages()
     {
         void NoAd(System.Action<GameScene> change)
         {
@@ -98,7 +98,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J5_ReturnPausesThePlayUnlessARewardAdRuns()
+    public void ReturnPausesThePlayUnlessARewardAdRuns()
     {
         GameScene s = Scenes.Load();
         s.main.state = CurrentState.FAILED;
@@ -112,7 +112,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J6_FinishedRewardAdGrantsAMagicTouch()
+    public void FinishedRewardAdGrantsAMagicTouch()
     {
         GameScene s = Scenes.Load();
         s.main.ShowRewardAd();
@@ -123,7 +123,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J6_SkippedRewardAdGrantsNothingAndUndims()
+    public void SkippedRewardAdGrantsNothingAndUndims()
     {
         GameScene s = Scenes.Load();
         Advertisement.NextResult = ShowResult.Skipped;
@@ -134,7 +134,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J7_MagicTouchCountFollowsStopsAtZeroAndIsKept()
+    public void MagicTouchCountFollowsStopsAtZeroAndIsKept()
     {
         GameScene s = Scenes.Load();
         s.main.DecreaseMagicTouch();
@@ -147,7 +147,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8_ClearedStageIsSavedReportedAndRewardedEveryNinth()
+    public void ClearedStageIsSavedReportedAndRewardedEveryNinth()
     {
         GameScene s = Scenes.Load();
         s.main.ClearStage(18);
@@ -161,7 +161,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J9_NoticeSlidesInHidesAndDropsOneThatComesMeanwhile()
+    public void NoticeSlidesInHidesAndDropsOneThatComesMeanwhile()
     {
         GameScene s = Scenes.Load();
         s.main.ShowIndicator("first");
@@ -178,7 +178,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_UnpaidPurchaseUndimsAndGrantsNothing()
+    public void UnpaidPurchaseUndimsAndGrantsNothing()
     {
         GameScene s = Scenes.Load();
         s.iap.BuyProductID(IAPManager.product_item_1);
@@ -207,7 +207,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_PaidPurchasesAreGranted()
+    public void PaidPurchasesAreGranted()
     {
         GameScene s = Buy("item_1", "item_2", "support", "remove_ad");
         Assert.Equal("35", s.txt_magic_touch.text);
@@ -226,7 +226,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_ForgedReceiptGrantsNothingAndUndims()
+    public void ForgedReceiptGrantsNothingAndUndims()
     {
         GameScene s = Scenes.Load();
         s.shop.PurchaseDimmed(true);
@@ -237,7 +237,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_SubscriptionGrantsNothingYetUndimsAndCounts()
+    public void SubscriptionGrantsNothingYetUndimsAndCounts()
     {
         GameScene s = Buy("support_subscription");
         Assert.Equal("0", s.txt_magic_touch.text);
@@ -246,7 +246,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_NoticeComesInThePlayersLanguage()
+    public void NoticeComesInThePlayersLanguage()
     {
         CultureInfo.CurrentUICulture = new CultureInfo("ko-KR");
         try
@@ -260,7 +260,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J12_RestoreRunsOnApplePlatformsOnly()
+    public void RestoreRunsOnApplePlatformsOnly()
     {
         GameScene s = Scenes.Load();
         s.iap.RestorePurchases();
@@ -279,7 +279,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J13_BackKeyPausesThePlayAndQuitsOnTheTitle()
+    public void BackKeyPausesThePlayAndQuitsOnTheTitle()
     {
         GameScene s = Scenes.Load();
         s.main.state = CurrentState.PLAY;
