@@ -74,7 +74,7 @@ public class MainManager : MonoBehaviour
     /// The setter is public so IAPManager can raise the count; that caller is responsible for
     /// saving it.
     /// </summary>
-    public int support_count { get { return (int)_support_count; } set { _support_count = value; } }
+    public int support_count { get { return _support_count; } set { _support_count = value; } }
 
     //어플리케이션에 포커스 진입시 State.AD_SHOW_STAGE을 클리어하지 않았다면 구글 팝업 광고를 보여준다.
     void OnApplicationFocus(bool focus)
@@ -192,8 +192,7 @@ public class MainManager : MonoBehaviour
 
     private void RequestInterstitialAd()
     {
-        string adUnitId = string.Empty;
-        adUnitId = "ca-app-pub-0000000000000000/0000000000";
+        string adUnitId = "ca-app-pub-0000000000000000/0000000000";
 
         // Each request replaces the field with a new ad object. The closed handler is attached to
         // that new instance only.
